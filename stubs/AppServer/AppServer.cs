@@ -10,7 +10,8 @@ using System.Threading;
 
 namespace AppServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono sends a thrown FaultException's own text to the client only with IncludeExceptionDetailInFaults.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class ServidorAplicacion : IKSoPgramWCF
     {
         private string stUsuario;
