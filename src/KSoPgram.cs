@@ -79,8 +79,9 @@ namespace KSoPgramBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Replaces the channel without closing the previous one. Every reconnect goes through
-            // here.
+            // Aborts the previous channel before replacing it. Every reconnect goes through here.
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             com = new ServiceWrapper<IKSoPgramWCF>(valueA, valueB).Channel;
         }
 
@@ -357,9 +358,7 @@ namespace KSoPgramBD
             }
             catch (System.TimeoutException ex)
             {
-                p_data_out = 0;
-                p_txtError = ex.Message;
-                return 0;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {

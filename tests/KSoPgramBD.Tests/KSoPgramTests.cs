@@ -82,6 +82,19 @@ namespace KSoPgramBD.Tests
                 System.Runtime.InteropServices.COMException varError = Assert.Throws<System.Runtime.InteropServices.COMException>(() => varCliente.BuscarFechaServidor());
                 Assert.Equal("La sesion no ha ingresado: llame ProgramLogin primero", varError.Message);
             }
+
+            // A login whose server is gone (Mono reports it as a timeout) is no success.
+            Servidor varOtro = new Servidor();
+            using (KSoPgram varCliente = new KSoPgram())
+            {
+                varCliente.Set_Appserver("127.0.0.1", varOtro.stPuerto);
+                object varDataOut;
+                string stError;
+                Assert.Equal(0, varCliente.ProgramLogin(new object[] { "ana", "secreto" }, out varDataOut, out stError));
+                varOtro.Dispose();
+                System.Runtime.InteropServices.COMException varError = Assert.Throws<System.Runtime.InteropServices.COMException>(() => varCliente.ProgramLogin(new object[] { "ana", "secreto" }, out varDataOut, out stError));
+                Assert.Equal("System.TimeoutExceptionEl tiempo de inactividad ha sido superado, por favor ingrese nuevamente", varError.Message);
+            }
         }
 
         [Fact]
