@@ -12,7 +12,7 @@ namespace KSoPgramBD
     [ComVisible(true)]
     public interface IKSoPgram
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         /// <summary>
         /// Returns the service's integer result. A DBNull input is sent as a one-element array
@@ -61,7 +61,7 @@ namespace KSoPgramBD
             // Rebuilds the channel from the last address pair passed to Set_Appserver, so
             // Set_Appserver must have been called at least once before any reconnect. Otherwise
             // both values are null.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_StServidor, g_StPuerto);
             // Replays the last input given to ProgramLogin. If no login happened before, g_data_in
             // is null and the cast inside ProgramLogin fails, which surfaces as a COMException.
             int intResult = this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
@@ -72,17 +72,17 @@ namespace KSoPgramBD
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
 
-        private string g_valueA;
-        private string g_valueB;
-        public void Set_Appserver(string valueA, string valueB)
+        private string g_StServidor;
+        private string g_StPuerto;
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_StServidor = pStServidor;
+            g_StPuerto = pStPuerto;
 
             // Aborts the previous channel before replacing it. Every reconnect goes through here.
             if (com != null)
                 ((System.ServiceModel.IClientChannel)com).Abort();
-            com = new ServiceWrapper<IKSoPgramWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKSoPgramWCF>(pStServidor, pStPuerto).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -11,10 +11,10 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string pStServidor, string pStPuerto)
         {
             NetTcpBinding varBinding = new NetTcpBinding(SecurityMode.None);
-            EndpointAddress varAddress = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+            EndpointAddress varAddress = new EndpointAddress("net.tcp://" + pStServidor + ":" + pStPuerto + "/" + typeof(T).Name);
             Channel = new ChannelFactory<T>(varBinding, varAddress).CreateChannel();
         }
     }
